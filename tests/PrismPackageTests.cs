@@ -58,10 +58,10 @@ namespace BranoMex.Oxygene.VisualStudio.Prism.Tests
 			}
 			IVsPackage package = new PrismPackage();
 			package.SetSite(shell);
-			uint answer;
-			Assert.Equal(hr, shell.QueryStatus(new Guid(group), cmdID, out answer));
-			Assert.Equal(cmdf, (OLECMDF)answer);
 			Guid guid = new Guid(group);
+			uint answer;
+			Assert.Equal(hr, shell.QueryStatus(guid, cmdID, out answer));
+			Assert.Equal(cmdf, (OLECMDF)answer);
 			Assert.Equal(Shell.OLECMDERR_E_UNKNOWNGROUP, shell.Targets.Values.Single().Exec(ref guid, cmdID, 0, IntPtr.Zero, IntPtr.Zero));
 			package.Close();
 		}
