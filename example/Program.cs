@@ -8,13 +8,13 @@ namespace BranoMex.Oxygene.VisualStudio.Prism.Example
 	using Microsoft.VisualStudio;
 	using Microsoft.VisualStudio.Shell.Interop;
 	using Microsoft.VisualStudio.OLE.Interop;
+	using Constants = Microsoft.VisualStudio.OLE.Interop.Constants;
 
 	/// <summary>
 	/// Stand-in for the Visual Studio shell: the package's site, with the two services that Prism asks for.
 	/// </summary>
 	public class Shell : Microsoft.VisualStudio.OLE.Interop.IServiceProvider, IVsRegisterPriorityCommandTarget, ILocalRegistry
 	{
-		public const int OLECMDERR_E_UNKNOWNGROUP = unchecked((int)0x80040100);
 		private const int E_NOINTERFACE = unchecked((int)0x80004002);
 		private const int REGDB_E_CLASSNOTREG = unchecked((int)0x80040154);
 		private uint lastCookie;
@@ -53,10 +53,10 @@ namespace BranoMex.Oxygene.VisualStudio.Prism.Example
 		public int QueryStatus(Guid group, uint cmdID, out uint cmdf)
 		{
 			OLECMD[] cmds = { new OLECMD { cmdID = cmdID } };
-			int hr = OLECMDERR_E_UNKNOWNGROUP;
+			int hr = (int)Constants.OLECMDERR_E_NOTSUPPORTED;
 			foreach (IOleCommandTarget target in Targets.Values)
 			{
-				if ((hr = target.QueryStatus(ref group, 1, cmds, IntPtr.Zero)) != OLECMDERR_E_UNKNOWNGROUP)
+				if ((hr = target.QueryStatus(ref group, 1, cmds, IntPtr.Zero)) != (int)Constants.OLECMDERR_E_NOTSUPPORTED)
 				{
 					break;
 				}

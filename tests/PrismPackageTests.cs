@@ -6,6 +6,7 @@ namespace BranoMex.Oxygene.VisualStudio.Prism.Tests
 	using Microsoft.VisualStudio;
 	using Microsoft.VisualStudio.Shell.Interop;
 	using Microsoft.VisualStudio.OLE.Interop;
+	using Constants = Microsoft.VisualStudio.OLE.Interop.Constants;
 	using BranoMex.Oxygene.VisualStudio.Prism.Example;
 	using Xunit;
 
@@ -46,9 +47,9 @@ namespace BranoMex.Oxygene.VisualStudio.Prism.Tests
 
 		[Theory]
 		[InlineData("1496A755-94DE-11D0-8C3F-00C04FC2AAE2", 385u, null, VSConstants.S_OK, OLECMDF.OLECMDF_SUPPORTED | OLECMDF.OLECMDF_INVISIBLE)]
-		[InlineData("1496A755-94DE-11D0-8C3F-00C04FC2AAE2", 385u, ImportProjectFolderWizard, Shell.OLECMDERR_E_UNKNOWNGROUP, (OLECMDF)0)]
-		[InlineData("1496A755-94DE-11D0-8C3F-00C04FC2AAE2", 386u, null, Shell.OLECMDERR_E_UNKNOWNGROUP, (OLECMDF)0)]
-		[InlineData("5EFC7975-14BC-11CF-9B2B-00AA00573819", 385u, null, Shell.OLECMDERR_E_UNKNOWNGROUP, (OLECMDF)0)]
+		[InlineData("1496A755-94DE-11D0-8C3F-00C04FC2AAE2", 385u, ImportProjectFolderWizard, (int)Constants.OLECMDERR_E_NOTSUPPORTED, (OLECMDF)0)]
+		[InlineData("1496A755-94DE-11D0-8C3F-00C04FC2AAE2", 386u, null, (int)Constants.OLECMDERR_E_NOTSUPPORTED, (OLECMDF)0)]
+		[InlineData("5EFC7975-14BC-11CF-9B2B-00AA00573819", 385u, null, (int)Constants.OLECMDERR_E_NOTSUPPORTED, (OLECMDF)0)]
 		public void OnlyPddlxIsSuppressedAndOnlyWithoutTheWizard(string group, uint cmdID, string registered, int hr, OLECMDF cmdf)
 		{
 			Shell shell = new Shell();
@@ -62,7 +63,7 @@ namespace BranoMex.Oxygene.VisualStudio.Prism.Tests
 			uint answer;
 			Assert.Equal(hr, shell.QueryStatus(guid, cmdID, out answer));
 			Assert.Equal(cmdf, (OLECMDF)answer);
-			Assert.Equal(Shell.OLECMDERR_E_UNKNOWNGROUP, shell.Targets.Values.Single().Exec(ref guid, cmdID, 0, IntPtr.Zero, IntPtr.Zero));
+			Assert.Equal((int)Constants.OLECMDERR_E_NOTSUPPORTED, shell.Targets.Values.Single().Exec(ref guid, cmdID, 0, IntPtr.Zero, IntPtr.Zero));
 			package.Close();
 		}
 	}
